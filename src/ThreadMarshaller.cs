@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using System.Threading;
+
+public class ThreadMarshaller : System.ComponentModel.ISynchronizeInvoke
+{
+    private readonly Thread _thread;
+
+    private readonly Queue<InvokeRequest> _executionQueue = new Queue<InvokeRequest>();
+
+    public ThreadMarshaller()
+    {
+        this._thread = Thread.CurrentThread;
+    }
+
+    public bool InvokeRequired => this._thread.ManagedThreadId != Thread.CurrentThread.ManagedThreadId;
+
+    public object Invoke(System.Delegate method, object[] args)
+    {
+        if (InvokeRequired)
+        {
+            System.IAsyncResult asyncResult = BeginInvoke(method, args);
+            // This blocks until the owning thread calls ProcessQueueForInvoke.
+            return EndInvoke(asyncResult);
+        }
+        else
+        {
+            return method.DynamicInvoke(args);
+        }
+    }
+
+    public System.IAsyncResult BeginInvoke(System.Delegate method, object[] args)
+    {
+        InvokeRequest invokeRecord = new InvokeRequest();
+        invokeRecord.Method = method;
+        invokeRecord.Arguments = args;
+        invokeRecord.CompletedSynchronously = false;
+        invokeRecord.AsyncWaitHandle = new ManualResetEvent(false);
+
+        lock (_executionQueue)
+        {
+            _executionQueue.Enqueue(invokeRecord);
+        }
+
+        return invokeRecord;
+    }
+
+    public object EndInvoke(System.IAsyncResult result)
+    {
+        if (!result.IsCompleted)
+        {
+            // A ManualResetEvent stays signalled, so WaitOne still returns when Set ran before
+            // this wait.
+            result.AsyncWaitHandle.WaitOne();
+        }
+        // AsyncState returns the stored Output, which is the delegate's return value.
+        return result.AsyncState;
+    }
+
+    public void ProcessQueueForInvoke()
+    {
+        // Queued calls must run on the creating thread, or callers would get results from the
+        // wrong thread.
+        if ((object)Thread.CurrentThread != (object)_thread)
+        {
+            throw new System.Reflection.TargetException(this.GetType() + "." + nameof(ProcessQueueForInvoke) + "() must be called from the same thread it was created on (created on thread id: " + _thread.ManagedThreadId + ", called from thread id: " + Thread.CurrentThread.ManagedThreadId);
+        }
+
+        bool moreItemsInQueue = true;
+        InvokeRequest invokeRecord = null;
+
+        while (moreItemsInQueue)
+        {
+            // The lock covers only the dequeue, so a delegate that itself calls BeginInvoke can
+            // enqueue without blocking. Items it adds are drained in this same pass.
+            lock (_executionQueue)
+            {
+                moreItemsInQueue = _executionQueue.Count > 0;
+                if (!moreItemsInQueue)
+                {
+                    break;
+                }
+
+                invokeRecord = _executionQueue.Dequeue();
+            }
+
+            // This runs on the owning thread, so Invoke calls the delegate directly. The result is
+            // stored before the handle is signalled, so a woken caller reads it.
+            invokeRecord.Output = Invoke(invokeRecord.Method, invokeRecord.Arguments);
+            // IsCompleted reads this flag, so it doubles as the completion marker and is set
+            // before Set.
+            invokeRecord.CompletedSynchronously = true;
+            (invokeRecord.AsyncWaitHandle as EventWaitHandle)?.Set();
+        }
+    }
+
+    private class InvokeRequest : System.IAsyncResult
+    {
+        public System.Delegate Method;
+        public object[] Arguments;
+
+        public object Output { get; set; }
+
+        public WaitHandle AsyncWaitHandle { get; internal set; }
+
+        public bool CompletedSynchronously { get; set; }
+
+        public bool IsCompletedSyncView
+        {
+            get
+            {
+                return CompletedSynchronously;
+            }
+        }
+
+        object System.IAsyncResult.AsyncState => Output;
+
+        bool System.IAsyncResult.IsCompleted => IsCompletedSyncView;
+    }
+}
