@@ -43,9 +43,6 @@ public sealed class CommandAttribute : Attribute
 				string warning = $"Development Processor Error: Command with alias '{Alias}' contains the char '{invalidChars[i]}' which is banned. Unexpected behaviour may occurr.";
 				Debug.LogError(warning);
 				IsValid = false;
-				// Throwing means IsValid = false is never observed by a caller; the attribute
-				// fails to construct instead.
-				throw new ArgumentException(warning, nameof(aliasOverride));
 			}
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using QFSW.QC;
 
 /// <summary>
 /// Wraps one command's method together with its usage text, the trailing default arguments filled

@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 
 internal class StaticFieldAccessor : FieldBackedMethod
@@ -9,6 +10,22 @@ internal class StaticFieldAccessor : FieldBackedMethod
 	}
 
 	private readonly AccessMode accessMode;
+
+	public StaticFieldAccessor(FieldInfo field, AccessMode mode) : base(field)
+	{
+		accessMode = mode;
+		if (accessMode == AccessMode.Read)
+		{
+			invoker = new Func<FieldInfo, object>(ReadValue);
+			delegateParameters = new ParameterInfo[0];
+		}
+		else
+		{
+			// WriteValue's own parameter takes an object, so the command shows it with the field's type.
+			invoker = new Action<FieldInfo, object>(WriteValue);
+			delegateParameters = new ParameterInfo[] { new RenamedParameterInfo(invoker.Method.GetParameters()[1], field.FieldType, "value") };
+		}
+	}
 
 	private static object ReadValue(FieldInfo field)
 	{
