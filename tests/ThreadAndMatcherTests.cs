@@ -1,0 +1,37 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using QFSW.QC.Utilities;
+using Xunit;
+
+public class ThreadAndMatcherTests
+{
+	[Fact]
+	public void MatcherScoresEditsButNotSurroundingText()
+	{
+		OptimalStringAlignmentMatcher matcher = new OptimalStringAlignmentMatcher();
+		Assert.Equal(0, matcher.Match("help", "help", true));
+		Assert.Equal(0, matcher.Match("xhelpme", "help", true));
+		Assert.Equal(1, matcher.Match("hlep", "help", true));
+		Assert.Equal(0, matcher.Match("HELP", "help", false));
+		Assert.Equal(4, matcher.Match("HELP", "help", true));
+	}
+
+	[Fact]
+	public void MarshallerRunsOtherThreadsCallsOnItsOwnThread()
+	{
+		ThreadMarshaller marshaller = new ThreadMarshaller();
+		int ownerThread = Thread.CurrentThread.ManagedThreadId;
+		object result = null;
+		Thread caller = new Thread(() => result = marshaller.Invoke(new Func<int>(() => Thread.CurrentThread.ManagedThreadId), null));
+		caller.Start();
+		while (!caller.Join(10)) marshaller.ProcessQueueForInvoke();
+		Assert.Equal(ownerThread, result);
+
+		Exception error = null;
+		Thread pumper = new Thread(() => error = Record.Exception(marshaller.ProcessQueueForInvoke));
+		pumper.Start();
+		pumper.Join();
+		Assert.IsType<TargetException>(error);
+	}
+}
