@@ -14,12 +14,14 @@ public class CommandProcessorTests
 	static string Run(string line) => CommandProcessor.Execute(line)?.ToString();
 
 	// Errors inside a command come wrapped in the reflection call's TargetInvocationException.
-	static string Error(string line)
+	internal static Exception Failure(string line)
 	{
 		Exception error = Assert.ThrowsAny<Exception>(() => CommandProcessor.Execute(line));
 		while (error is TargetInvocationException) error = error.InnerException;
-		return error.Message;
+		return error;
 	}
+
+	static string Error(string line) => Failure(line).Message;
 
 	[Fact]
 	public void LoadsMembersAndLeavesOutUnusableOnesWithAWarning()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,13 +7,7 @@ public class TypedArgumentTests
 {
 	static object Run(string line) => CommandProcessor.Execute(line);
 
-	static string Error(string line)
-	{
-		Exception error = Assert.ThrowsAny<Exception>(() => CommandProcessor.Execute(line));
-		while (error is TargetInvocationException) error = error.InnerException;
-		Assert.IsType<ArgumentException>(error);
-		return error.Message;
-	}
+	static string Error(string line) => Assert.IsType<ArgumentException>(CommandProcessorTests.Failure(line)).Message;
 
 	[Fact]
 	public void ParsesEachKindOfParameter()

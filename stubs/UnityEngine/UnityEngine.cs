@@ -15,9 +15,7 @@ namespace UnityEngine
 
     public class Object
     {
-        private string objectName;
-
-        public virtual string name { get => objectName; set => objectName = value; }
+        public virtual string name { get; set; }
 
         public static implicit operator bool(Object exists) => !ReferenceEquals(exists, null);
 
@@ -37,7 +35,7 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            lock (Scene) Scene.Add(this);
+            Scene.Add(this);
         }
 
         public T AddComponent<T>() where T : Component, new()
@@ -56,7 +54,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
 
-        public override string name { get => gameObject.name; set => gameObject.name = value; }
+        public override string name => gameObject.name;
     }
 
     public class MonoBehaviour : Component { }

@@ -13,14 +13,11 @@ namespace QFSW.QC
 
         public static void Register(UnityEngine.Object obj)
         {
-            lock (registry) registry.Add(obj);
+            registry.Add(obj);
         }
 
         public static int CountOfType(Type type) => GetAllOfType(type).Length;
 
-        public static UnityEngine.Object[] GetAllOfType(Type type)
-        {
-            lock (registry) return registry.Where(type.IsInstanceOfType).ToArray();
-        }
+        public static UnityEngine.Object[] GetAllOfType(Type type) => registry.Where(type.IsInstanceOfType).ToArray();
     }
 }
