@@ -52,8 +52,8 @@ static class GameCommands
 	[Command("find")]
 	static GameObject Find(GameObject gameObject) => gameObject;
 
-	[Command("find-holder")]
-	static DelegateHolder FindHolder(DelegateHolder holder) => holder;
+	[Command("find-target")]
+	static RegistryTarget FindTarget(RegistryTarget target) => target;
 
 	[Command("sum")]
 	static int Sum(int[] values) { int total = 0; foreach (int value in values) total += value; return total; }

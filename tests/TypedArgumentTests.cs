@@ -19,9 +19,9 @@ public class TypedArgumentTests
 		Assert.Equal(typeof(List<Vector2>), Run("type-of System.Collections.Generic.List<UnityEngine.Vector2>"));
 
 		GameObject player = new GameObject("player");
-		DelegateHolder holder = player.AddComponent<DelegateHolder>();
+		RegistryTarget target = player.AddComponent<RegistryTarget>();
 		Assert.Same(player, Run("find player"));
-		Assert.Same(holder, Run("find-holder player"));
+		Assert.Same(target, Run("find-target player"));
 
 		Assert.Equal(6, Run("sum [1, 2, 3]"));
 		Assert.Equal(0, Run("sum []"));
