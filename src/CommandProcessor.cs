@@ -490,18 +490,23 @@ public static class CommandProcessor
 			return commandName.StartsWith(searchText, StringComparison.CurrentCulture);
 		};
 
-		foreach (var method in commandTable.Values)
+		// Reload holds this lock while it fills the table, so a search waits for a reload on
+		// another thread.
+		lock (commandTable)
 		{
-			if (!includeOverloads && foundNames.Contains(method.Name)) continue;
-			if (isMatch(query, method.Name))
+			foreach (var method in commandTable.Values)
 			{
-				if (!includeOverloads) foundNames.Add(method.Name);
-				foundCommands.Add(method);
+				if (!includeOverloads && foundNames.Contains(method.Name)) continue;
+				if (isMatch(query, method.Name))
+				{
+					if (!includeOverloads) foundNames.Add(method.Name);
+					foundCommands.Add(method);
+				}
 			}
 		}
 
-		// Each later orderby replaces the earlier ordering rather than refining it, so the final
-		// order is by name length only.
+		// Each later orderby sorts again, and the sort is stable, so the final order is by name
+		// length, then name, then parameter count.
 		var byParameterCount = from command in foundCommands orderby command.RequiredParameterCount select command;
 		var byParameterCountThenName = from command in byParameterCount orderby command.Name select command;
 		var overloadOrder = from command in byParameterCountThenName orderby command.Name.Length select command;

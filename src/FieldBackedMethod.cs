@@ -184,8 +184,7 @@ internal abstract class FieldBackedMethod : MethodInfo
     /// <returns>True if the attribute was defined.</returns>
     public override bool IsDefined(Type attributeType, bool inherit)
     {
-        // IsDefined checks the invoker's method while GetCustomAttributes reads the field, so the
-        // two can disagree for the same attribute type.
-        return invoker.Method.IsDefined(attributeType, inherit);
+        // Reads the field, as GetCustomAttributes does.
+        return field.IsDefined(attributeType, inherit);
     }
 }

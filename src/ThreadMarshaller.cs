@@ -52,6 +52,10 @@ public class ThreadMarshaller : System.ComponentModel.ISynchronizeInvoke
             // this wait.
             result.AsyncWaitHandle.WaitOne();
         }
+        // The owning thread no longer touches the handle once the call is completed.
+        result.AsyncWaitHandle.Close();
+        // A call that threw gives its error to the caller here.
+        if (((InvokeRequest)result).Error != null) throw ((InvokeRequest)result).Error;
         // AsyncState returns the stored Output, which is the delegate's return value.
         return result.AsyncState;
     }
@@ -83,13 +87,21 @@ public class ThreadMarshaller : System.ComponentModel.ISynchronizeInvoke
                 invokeRecord = _executionQueue.Dequeue();
             }
 
-            // This runs on the owning thread, so Invoke calls the delegate directly. The result is
-            // stored before the handle is signalled, so a woken caller reads it.
-            invokeRecord.Output = Invoke(invokeRecord.Method, invokeRecord.Arguments);
-            // IsCompleted reads this flag, so it doubles as the completion marker and is set
-            // before Set.
-            invokeRecord.CompletedSynchronously = true;
+            // This runs on the owning thread, so Invoke calls the delegate directly. The result, or
+            // the error it threw, is stored before the handle is signalled, so a woken caller
+            // reads it, and the rest of the queue still runs.
+            try
+            {
+                invokeRecord.Output = Invoke(invokeRecord.Method, invokeRecord.Arguments);
+            }
+            catch (System.Exception error)
+            {
+                invokeRecord.Error = error;
+            }
             (invokeRecord.AsyncWaitHandle as EventWaitHandle)?.Set();
+            // IsCompleted reads this flag; it is set after Set, so a caller that sees it can close
+            // the handle.
+            invokeRecord.IsCompletedSyncView = true;
         }
     }
 
@@ -100,17 +112,13 @@ public class ThreadMarshaller : System.ComponentModel.ISynchronizeInvoke
 
         public object Output { get; set; }
 
+        public System.Exception Error { get; set; }
+
         public WaitHandle AsyncWaitHandle { get; internal set; }
 
         public bool CompletedSynchronously { get; set; }
 
-        public bool IsCompletedSyncView
-        {
-            get
-            {
-                return CompletedSynchronously;
-            }
-        }
+        public bool IsCompletedSyncView { get; set; }
 
         object System.IAsyncResult.AsyncState => Output;
 

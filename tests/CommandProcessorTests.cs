@@ -93,6 +93,7 @@ public class CommandProcessorTests
 		Run("volume 7");
 		Assert.Equal(7, CommandProcessor.Execute("volume"));
 		Assert.Equal(8, CommandProcessor.Execute("doubler 4"));
+		Assert.True(CommandProcessor.Search("doubler")[0].Method.IsDefined(typeof(CommandAttribute), false));
 		new GameObject("holder").AddComponent<DelegateHolder>();
 		Assert.Equal("holder: hi", Run("holder-describe hi"));
 	}
@@ -129,5 +130,11 @@ public class CommandProcessorTests
 		Assert.Equal(new[] { "man", "manual" }, Names(CommandProcessor.Search("MAN", caseSensitive: false, includeOverloads: false)));
 		Assert.Equal(new[] { "commands", "command-count", "all-commands" }, Names(CommandProcessor.Search("command", fuzzy: true)));
 		Assert.Equal(new[] { "say-hello" }, Names(CommandProcessor.Search("HELLO", fuzzy: true, caseSensitive: false, includeOverloads: false)));
+
+		// A search during a reload on another thread waits for the whole table.
+		int count = CommandProcessor.Search("").Length;
+		CommandProcessor.Reload(threaded: true, forceReload: true);
+		System.Threading.SpinWait.SpinUntil(() => CommandProcessor.IsLoading, 1000);
+		Assert.Equal(count, CommandProcessor.Search("").Length);
 	}
 }

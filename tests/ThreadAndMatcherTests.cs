@@ -28,6 +28,13 @@ public class ThreadAndMatcherTests
 		while (!caller.Join(10)) marshaller.ProcessQueueForInvoke();
 		Assert.Equal(ownerThread, result);
 
+		// A call that throws hands its error to the caller, and the calls queued behind it still run.
+		IAsyncResult failing = marshaller.BeginInvoke(new Action(() => throw new InvalidOperationException("broken")), null);
+		IAsyncResult next = marshaller.BeginInvoke(new Func<int>(() => 2), null);
+		marshaller.ProcessQueueForInvoke();
+		Assert.Equal("broken", Assert.Throws<TargetInvocationException>(() => marshaller.EndInvoke(failing)).InnerException.Message);
+		Assert.Equal(2, marshaller.EndInvoke(next));
+
 		Exception error = null;
 		Thread pumper = new Thread(() => error = Record.Exception(marshaller.ProcessQueueForInvoke));
 		pumper.Start();
