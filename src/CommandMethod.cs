@@ -205,7 +205,7 @@ public class CommandMethod
 	/// args must hold exactly the required parameters; defaults are appended after them in
 	/// declaration order.
 	/// </summary>
-	public object Invoke2(object[] args, Type[] genericSubstitutes)
+	public object Invoke(object[] args, Type[] genericSubstitutes)
 	{
 		object[] parameters = new object[args.Length + prefilledParameters.Length];
 		Array.Copy(args, 0, parameters, 0, args.Length);

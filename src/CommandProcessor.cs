@@ -457,7 +457,7 @@ public static class CommandProcessor
 		// Generic arguments are resolved before conversion so parameters typed by a generic
 		// parameter are parsed as the concrete type.
 		var convertedArgs = ConvertArguments(command.ResolveParameterTypes(typeGenericArgs), args);
-		return command.Invoke2(convertedArgs, typeGenericArgs);
+		return command.Invoke(convertedArgs, typeGenericArgs);
 	}
 
 	private static object[] ConvertArguments(Type[] parameterTypes, string[] args)
