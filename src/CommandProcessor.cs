@@ -351,15 +351,15 @@ public static class CommandProcessor
 									{
 										ParameterInfo[] parameters = method.GetParameters();
 										// One entry is registered per count of omitted optional
-										// parameters: e counts defaults and f runs 0..e, so a
-										// method with two defaulted parameters yields three
-										// overloads, each keyed by its own required count.
-										for (int e = parameters.Count(parameter => parameter.HasDefaultValue), f = 0; f < e + 1; f++)
+										// parameters, from none to all, so a method with two
+										// defaulted parameters yields three overloads, each keyed
+										// by its own required count.
+										for (int defaultParameterCount = parameters.Count(parameter => parameter.HasDefaultValue), defaultArgs = 0; defaultArgs < defaultParameterCount + 1; defaultArgs++)
 										{
-											CommandMethod method_arg = new CommandMethod(method, aliases[d], desc, f);
-											if (!IsSupported(method_arg))
+											CommandMethod commandMethod = new CommandMethod(method, aliases[d], desc, defaultArgs);
+											if (!IsSupported(commandMethod))
 											{
-												if (Verbosity >= LogVerbosity.Moderate) Debug.LogWarning($"Development Processor Warning: Could not add '{method_arg.Usage}' to the table as it is not supported.");
+												if (Verbosity >= LogVerbosity.Moderate) Debug.LogWarning($"Development Processor Warning: Could not add '{commandMethod.Usage}' to the table as it is not supported.");
 												continue;
 											}
 
@@ -367,7 +367,7 @@ public static class CommandProcessor
 											// one alias must differ in required parameter count;
 											// the first registered wins and later ones are skipped
 											// with a warning.
-											string unique_identifier = $"{method_arg.Name}({method_arg.RequiredParameterCount})";
+											string unique_identifier = $"{commandMethod.Name}({commandMethod.RequiredParameterCount})";
 											if (commandTable.ContainsKey(unique_identifier))
 											{
 												if (Verbosity >= LogVerbosity.Moderate)
@@ -378,7 +378,7 @@ public static class CommandProcessor
 												continue;
 											}
 
-											commandTable.Add(unique_identifier, method_arg);
+											commandTable.Add(unique_identifier, commandMethod);
 											Interlocked.Increment(ref commandCount);
 										}
 									}

@@ -31,128 +31,128 @@ public class ScriptReloader
 
     public ScriptWatcher AddWatcher(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher RegisterWatcher(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher TrackWatcher(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher AttachWatcher(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher EnrollWatcher(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher BeginWatching(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher StartWatching(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher ObserveFiles(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher MonitorFiles(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher WatchPaths(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher WatchSources(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher WatchFolder(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher WatchTargets(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
 
     public ScriptWatcher WatchEntries(IEnumerable<string> files)
     {
-        ScriptWatcher e = new ScriptWatcher(this, files);
+        ScriptWatcher watcher = new ScriptWatcher(this, files);
 
-        scriptWatchers.Add(e);
+        scriptWatchers.Add(watcher);
 
-        return e;
+        return watcher;
     }
    
     public class ScriptWatcher

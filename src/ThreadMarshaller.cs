@@ -101,7 +101,7 @@ public class ThreadMarshaller : System.ComponentModel.ISynchronizeInvoke
             (invokeRecord.AsyncWaitHandle as EventWaitHandle)?.Set();
             // IsCompleted reads this flag; it is set after Set, so a caller that sees it can close
             // the handle.
-            invokeRecord.IsCompletedSyncView = true;
+            invokeRecord.IsCompleted = true;
         }
     }
 
@@ -118,10 +118,10 @@ public class ThreadMarshaller : System.ComponentModel.ISynchronizeInvoke
 
         public bool CompletedSynchronously { get; set; }
 
-        public bool IsCompletedSyncView { get; set; }
+        public bool IsCompleted { get; set; }
 
         object System.IAsyncResult.AsyncState => Output;
 
-        bool System.IAsyncResult.IsCompleted => IsCompletedSyncView;
+        bool System.IAsyncResult.IsCompleted => IsCompleted;
     }
 }
