@@ -106,9 +106,8 @@ public class CommandMethod
 
 		if (RequiredParameterCount > 0)
 		{
-			// Usage starts null here, so += yields just the concatenated string, e.g. "Foo<T> x
-			// y".
-			Usage += $"{Name}{GenericParameterList} {ParameterNames}";
+			// e.g. "Foo<T> x y".
+			Usage = $"{Name}{GenericParameterList} {ParameterNames}";
 		}
 		else
 		{
@@ -150,8 +149,7 @@ public class CommandMethod
 			// kept as declared.
 			if (ParameterTypes[i].ContainsGenericParameters)
 			{
-				Type newParam = SubstituteArg(ParameterTypes[i], subs);
-				parameters[i] = newParam;
+				parameters[i] = SubstituteArg(ParameterTypes[i], subs);
 			}
 			else
 			{
@@ -288,14 +286,7 @@ public class CommandMethod
 				}
 			}
 
-			if (results.Count > 0)
-			{
-				return results;
-			}
-			else
-			{
-				return results;
-			}
+			return results;
 		}
 		else //An object must already exist in the registry for this to be invoked
 		{

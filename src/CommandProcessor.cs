@@ -153,7 +153,7 @@ public static class CommandProcessor
 			if (!encounteredNames.Contains(method.Name))
 			{
 				encounteredNames.Add(method.Name);
-				manual += $"\n   - {commandTable[matchedMethods[a]].Name}";
+				manual += $"\n   - {method.Name}";
 			}
 		}
 
@@ -415,7 +415,7 @@ public static class CommandProcessor
 		// 2)" keeps its grouped parts whole.
 		string[] split = ArgumentSplitter.JGAOOAJBBNO(commandText, ' ', "<({[\"".ToCharArray(), ">)}]\"".ToCharArray());
 		string commandName = split[0];
-		string[] args = ArrayUtility.GIDGALEPHIF<string>(split, 1, split.Length - 1);
+		string[] args = ArrayUtility.GIDGALEPHIF(split, 1, split.Length - 1);
 		int argCount = args.Length;
 
 		// Only the first '<' splits, so nested generics such as "cmd<List<int>>" keep

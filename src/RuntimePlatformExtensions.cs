@@ -5,8 +5,6 @@ public static class RuntimePlatformExtensions
     public static Platforms ToPlatformMask(this RuntimePlatform platform)
     {
         // Each platform value becomes one bit, e.g. value 3 gives 1L << 3 = 8.
-        int offset = (int)platform;
-        long bitflag = 1L << offset;
-        return (Platforms)bitflag;
+        return (Platforms)(1L << (int)platform);
     }
 }

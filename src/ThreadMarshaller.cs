@@ -64,7 +64,7 @@ public class ThreadMarshaller : System.ComponentModel.ISynchronizeInvoke
     {
         // Queued calls must run on the creating thread, or callers would get results from the
         // wrong thread.
-        if ((object)Thread.CurrentThread != (object)_thread)
+        if (Thread.CurrentThread != _thread)
         {
             throw new System.Reflection.TargetException(this.GetType() + "." + nameof(ProcessQueueForInvoke) + "() must be called from the same thread it was created on (created on thread id: " + _thread.ManagedThreadId + ", called from thread id: " + Thread.CurrentThread.ManagedThreadId);
         }

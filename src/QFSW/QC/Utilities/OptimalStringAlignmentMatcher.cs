@@ -36,7 +36,7 @@ namespace QFSW.QC.Utilities
             }
 
             // Initialise DP Memory
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < _dp.Length; i++)
             {
                 if (_dp[i] == null || _dp[i].Length < query.Length + 1)
                 {
